@@ -42,7 +42,7 @@ namespace XTUpdateUtility
             // Every later relative path (log, XML files, backup folders, xcopy arguments) resolves
             // against this directory. If the folder does not exist, this throws and the form is
             // never shown.
-            this.AppFolder = System.Environment.GetEnvironmentVariable("ProgramFiles") + "\\Northwind Labs\\DrasazoXT\\";
+            this.AppFolder = System.Environment.GetEnvironmentVariable("ProgramFiles") + "/Northwind Labs/DrasazoXT/";
             System.IO.Directory.SetCurrentDirectory(this.AppFolder);
         }
 
@@ -204,7 +204,7 @@ namespace XTUpdateUtility
             this.buttonUpdateAll.Enabled = false;
             string newXMLFolder = this.GetNewXMLFolderName();
 
-            string appFileXMLFolder = "C:\\Program Files\\Fabrikam Scientific\\DrasazoXT";
+            string appFileXMLFolder = "C:/Program Files/Fabrikam Scientific/DrasazoXT";
 
             // The fixed install folder is copied in only when the versioned XML folder does not
             // exist yet. BackupNewXMLFiles creates that folder later in the run, so a second run
@@ -218,7 +218,7 @@ namespace XTUpdateUtility
 
                 foreach (System.IO.FileInfo file in filearray)
                 {
-                    System.IO.File.Copy(appFileXMLFolder + "\\" + file.Name, this.AppFolder + file.Name, true);
+                    System.IO.File.Copy(appFileXMLFolder + "/" + file.Name, this.AppFolder + file.Name, true);
                 }
                 errlog.WriteToLog("----------------------------------------------------");
                 errlog.WriteToLog("c:\\Program Files\\Fabrikam Scientific\\DrasazoXT XML files were copied to " + this.AppFolder);
@@ -298,7 +298,7 @@ namespace XTUpdateUtility
         private void BackupNewXMLFiles()
         {
             // if there's no new XML files then there's nothing to do
-            if (!System.IO.Directory.Exists("NewXMLfiles")) return;
+            if (!System.IO.Directory.Exists("newXMLfiles")) return;
 
             string newXMLFolder = this.GetNewXMLFolderName();
 
@@ -308,7 +308,7 @@ namespace XTUpdateUtility
             ProcessStartInfo myStartInfo = new ProcessStartInfo("xcopy");
             // Quotes are stripped from the folder name and the whole name is wrapped in quotes.
             // The trailing "\." makes xcopy treat the target as a directory without asking.
-            myStartInfo.Arguments = "/Y newXMLFiles\\*.xml \"" + newXMLFolder.Replace("\"", "") + "\\.\"";
+            myStartInfo.Arguments = "/Y newXMLfiles" + System.IO.Path.DirectorySeparatorChar + "*.xml \"" + newXMLFolder.Replace("\"", "") + System.IO.Path.DirectorySeparatorChar + ".\"";
             Process myProcess = Process.Start(myStartInfo);
             // Busy-waits until xcopy exits, so the UI thread is blocked for the whole copy. The
             // exit code is not checked.
@@ -332,7 +332,7 @@ namespace XTUpdateUtility
             ProcessStartInfo myStartInfo = new ProcessStartInfo("xcopy");
             // This argument is not quoted, so it only works because the backup folder name
             // contains no spaces.
-            myStartInfo.Arguments = "/Y *.xml " + backupFolder + "\\.";
+            myStartInfo.Arguments = "/Y *.xml " + backupFolder + System.IO.Path.DirectorySeparatorChar + ".";
             Process myProcess = Process.Start(myStartInfo);
             while (!myProcess.HasExited)
             {
@@ -350,12 +350,12 @@ namespace XTUpdateUtility
             // look in the two possible spots for backup folders: the current backupFolder,
             // and the XmlBackup folder
             string retval = "";
-            string userFile = backupFolder + "\\" + filename;
+            string userFile = backupFolder + "/" + filename;
             if (System.IO.File.Exists(userFile))
                 retval = userFile;
             else
             {
-                userFile = "XmlBackup\\" + filename;
+                userFile = "XmlBackup/" + filename;
                 if (System.IO.File.Exists(userFile))
                     retval = userFile;
             }
@@ -383,7 +383,7 @@ namespace XTUpdateUtility
 
         private void CopyNewXMLFile(string filename)
         {
-            string path = "newXMLfiles\\" + filename;
+            string path = "newXMLfiles/" + filename;
             if (System.IO.File.Exists(path))
             {
                 System.IO.File.Copy(path, filename, true);
@@ -397,7 +397,7 @@ namespace XTUpdateUtility
 
         private bool CopyBackupXMLFile(string filename)
         {
-            string path = "XmlBackup\\" + filename;
+            string path = "XmlBackup/" + filename;
             if (System.IO.File.Exists(path))
             {
                 System.IO.File.Copy(path, filename, true);
