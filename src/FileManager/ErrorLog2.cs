@@ -191,6 +191,18 @@ namespace FileManager
         /// <returns>always true</returns>
         private bool Initialize()
         {
+            // Reads the message table from the current directory. Where it is missing or not a
+            // message table, mser stays null and every look-up takes the not-found path.
+            try
+            {
+                System.Xml.Serialization.XmlSerializer xmlser = new System.Xml.Serialization.XmlSerializer(typeof(messageSerializer));
+                using (FileStream fs = new FileStream("MessageStrings.xml", FileMode.Open, FileAccess.Read))
+                {
+                    mser = (messageSerializer)xmlser.Deserialize(fs);
+                }
+            }
+            catch
+            {}
 			return true;
 		}
 
