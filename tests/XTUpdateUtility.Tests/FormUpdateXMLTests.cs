@@ -53,6 +53,7 @@ namespace XTUpdateUtility.Tests
 
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + this.exe + "\" auto");
             info.UseShellExecute = false;
+            info.WorkingDirectory = this.appFolder;
             info.EnvironmentVariables["ProgramFiles"] = this.programFiles;
             info.EnvironmentVariables["PATH"] = Path.Combine(root, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             using (Process process = Process.Start(info))
@@ -121,7 +122,7 @@ namespace XTUpdateUtility.Tests
             Assert.Equal("42", this.Value("FocusConfig.xml", "/focusSerializer/FocusSteps"));
             Assert.Equal("XT-1", this.Value("InstrumentSettings.XML", "/InstrumentSerializer/SerialNumber"));
             foreach (string section in new string[] { "IRLocateDefaults", "OverviewDefaults", "CameraDefaults" })
-                Assert.NotNull(this.Value("InstrumentSettings.XML", "/InstrumentSerializer/" + section));
+                Assert.Equal("", this.Value("InstrumentSettings.XML", "/InstrumentSerializer/" + section));
 
             string inserts = "/StageInsertConfigSerializer/StageInsert/StageInsertConfig";
             Assert.Equal("2 1", this.Value("StageInsertConfig.xml", "//Version") + " " + this.Value("StageInsertConfig.xml", "//CurrentInsertType"));
