@@ -153,6 +153,10 @@ namespace XTUpdateUtility
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                // Without the log the update can't run, so the program ends with a failure code.
+                Environment.ExitCode = 1;
+                Application.Exit();
+                return;
             }
 
             // Auto mode is on only when exactly one argument was given and it contains "auto" in
@@ -165,12 +169,16 @@ namespace XTUpdateUtility
                 {
                     this.Opacity = formOpacity;
                     this.label1.Text = "Please wait while XML files are being updated to the latest version.";
-                    // In auto mode any exception from the update is swallowed here, and the form
-                    // then stays open instead of exiting.
+                    // In auto mode an exception from the update ends the program with a failure
+                    // code, so the installer sees it; its message goes to the log.
                     this.UpdateAllXMLFiles();
                 }
-                catch
-                {}
+                catch (Exception ex)
+                {
+                    Environment.ExitCode = 1;
+                    Application.Exit();
+                    errlog.WriteToLog("XML update failed: " + ex.Message);
+                }
             }
             else
             {
@@ -451,6 +459,7 @@ namespace XTUpdateUtility
         private void buttonCancel_Click(object sender, EventArgs e)
         {
             this.StopUpdate = true;
+            this.Close();
         }
 
         #endregion

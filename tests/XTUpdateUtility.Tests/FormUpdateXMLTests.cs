@@ -45,7 +45,7 @@ namespace XTUpdateUtility.Tests
             return doc.SelectSingleNode(xpath).InnerText;
         }
 
-        private void RunAuto()
+        private int RunAuto()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs")))
@@ -62,6 +62,7 @@ namespace XTUpdateUtility.Tests
                 if (!exited)
                     process.Kill();
                 Assert.True(exited, "the auto run did not end by itself");
+                return process.ExitCode;
             }
         }
 
@@ -98,7 +99,7 @@ namespace XTUpdateUtility.Tests
                 "</StageInsert></StageInsertSerializer>");
             string[] newFiles = Directory.GetFiles(Path.Combine(this.appFolder, "newXMLfiles"));
 
-            this.RunAuto();
+            Assert.Equal(0, this.RunAuto());
 
             string version = AssemblyName.GetAssemblyName(this.exe).Version.ToString();
             string backup = "XmlBackup-" + DateTime.Now.ToString("yyyyMMdd") + "/";
@@ -161,6 +162,16 @@ namespace XTUpdateUtility.Tests
             this.Write(oldInstall + "Later.xml", "<Later/>");
             this.RunAuto();
             Assert.False(File.Exists(Path.Combine(this.appFolder, "Later.xml")));
+        }
+
+        [Fact]
+        public void AutoRunThatFailsEndsWithAFailureCode()
+        {
+            this.Write("SerialComm.xml", "<commPortSerializer><Port>COM1</Port>");
+
+            Assert.Equal(1, this.RunAuto());
+            string version = AssemblyName.GetAssemblyName(this.exe).Version.ToString();
+            Assert.Contains(": XML update failed: ", this.Read("Install-" + version + ".log"));
         }
     }
 }
