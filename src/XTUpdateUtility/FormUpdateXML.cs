@@ -133,8 +133,7 @@ namespace XTUpdateUtility
 		{
             if (args.Length > 0)
             {
-                int len = args.Length;
-                if (len == 1)
+                if (args.Length == 1)
                 {
                     runArg = args[0];
                 }
